@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds outline materials reachable through the static field; the last instance awake replaces it.
+/// </summary>
+public class LevelResources : MonoBehaviour
+{
+    public static LevelResources intance;
+    public Material[] outlineMaterials;
+    void Awake()
+    {
+        intance = this;
+    }
+
+}
