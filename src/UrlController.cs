@@ -9,17 +9,20 @@ public class UrlController : MonoBehaviour
 {
 	public  bool isobject = true;
 
-	private string m_UploadGameMoveDate = "http://203.0.113.10/index.php?m=GameRec&c=index&a=UploadGameMoveDate";
+	// The game server's address; the six URLs below are built from it.
+	public string serverAddress = "http://203.0.113.10";
 
-	private string m_GetGameUser = "http://203.0.113.10/index.php?m=GameRec&c=index&a=Get_game_user";
+	private string m_UploadGameMoveDate => serverAddress + "/index.php?m=GameRec&c=index&a=UploadGameMoveDate";
 
-	private string m_Get_Level_AD = "http://203.0.113.10/index.php?m=GameRec&c=index&a=Get_Level_AD";
+	private string m_GetGameUser => serverAddress + "/index.php?m=GameRec&c=index&a=Get_game_user";
 
-	private string m_UserSaveReplay = "http://203.0.113.10/index.php?m=GameRec&c=index&a=UserSaveReplay";
+	private string m_Get_Level_AD => serverAddress + "/index.php?m=GameRec&c=index&a=Get_Level_AD";
 
-	private string m_UserLoadReplay = "http://203.0.113.10/index.php?m=GameRec&c=index&a=UserLoadReplay2";
+	private string m_UserSaveReplay => serverAddress + "/index.php?m=GameRec&c=index&a=UserSaveReplay";
 
-	private string userLoadRaceReplay = "http://203.0.113.10/index.php?m=GameRec&c=index&a=UserLoadRaceReplay";
+	private string m_UserLoadReplay => serverAddress + "/index.php?m=GameRec&c=index&a=UserLoadReplay2";
+
+	private string userLoadRaceReplay => serverAddress + "/index.php?m=GameRec&c=index&a=UserLoadRaceReplay";
 	
 	
 	public static UrlController instance;
@@ -153,6 +156,7 @@ public class UrlController : MonoBehaviour
 	{
 		postData.Clear();
 		postData["GameName"] = ((Application.platform == RuntimePlatform.Android) ? "ShineUpAndroid" : "ShineUpIos");
+		StartCoroutine(PostUrl(m_Get_Level_AD,postData,UpdataAdvertisementData));
 	}
 
 	private void UpdataAdvertisementData(string data)

@@ -1,0 +1,40 @@
+using UnityEngine;
+using Xunit;
+
+// The engine's state is static: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts each test from a new game as the example host joins it: the engine and PlayerPrefs cleared,
+/// the host's prefabs and scenes, MainMenu loaded, one game server stand-in on 127.0.0.1 for all.
+/// </summary>
+public static class Game
+{
+    public static readonly GameServer server = new GameServer();
+
+    public static void Start()
+    {
+        Engine.Reset();
+        PlayerPrefs.DeleteAll();
+        // Prefs keeps what it has read in static fields; its initializer sets them back.
+        typeof(Prefs).TypeInitializer.Invoke(null, null);
+        AppsFlyer.events.Clear();
+        Scenes.Start(server);
+    }
+
+    /// <summary>One command of the example host, such as "call DataDisplay ClickPlay" or "wait 1".</summary>
+    public static void Run(string command) => Program.Run(command.Split(' '));
+
+    public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+    /// <summary>The active object at that path, or null.</summary>
+    public static GameObject Active(string path) => Program.Snapshot().ContainsKey(path) ? Find(path) : null;
+
+    static GameObject Find(string path)
+    {
+        string[] parts = path.Split('/', 2);
+        foreach (var t in Object.FindObjectsOfType<Transform>())
+            if (t.name == parts[0] && t.parent == null) return parts.Length == 1 ? t.gameObject : t.Find(parts[1])?.gameObject;
+        return null;
+    }
+}
