@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,8 +17,9 @@ public static class Game
     {
         Engine.Reset();
         PlayerPrefs.DeleteAll();
-        // Prefs keeps what it has read in static fields; its initializer sets them back.
-        typeof(Prefs).TypeInitializer.Invoke(null, null);
+        // Prefs keeps what it has read in private static fields: set them back to "not read yet".
+        foreach (var f in typeof(Prefs).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            f.SetValue(null, f.FieldType == typeof(string) ? (f.Name == "afCostModel" ? "" : "-1") : f.FieldType == typeof(int) ? -1 : (object)-1L);
         AppsFlyer.events.Clear();
         Scenes.Start(server);
     }
