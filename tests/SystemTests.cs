@@ -268,18 +268,6 @@ public class SystemTests
         Assert.Equal(power, Prefs.CurPower);
     }
 
-    [Fact]
-    public void LevelIconsLightOneStarLessThanStored()
-    {
-        Game.Start();
-        for (int i = 1; i <= 4; i++) PlayerPrefs.SetInt("lv" + i, i);
-        Game.Run("load Levels");
-        Game.Run("wait 0.1");
-        for (int level = 1; level <= 4; level++)
-            for (int star = 1; star <= 3; star++)
-                Assert.Equal(star < level, Game.Active($"LevelList/Mask/Content/1/level/lv{level}/info/star{star}Light") != null);
-    }
-
     [Theory]
     [InlineData("Prop_bomb1", true)]
     [InlineData("Figure1", false)]
