@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: objects, components, transforms and behaviours, and Instantiate and
 // Destroy over them. Positions and rotations compose down the hierarchy; a parent's scale does not
 // move or scale its children here, each object's scale stays its own.
+// Destroy without a delay acts at once, not at the end of the frame.
 // Fields marked [NonSerialized] are the stand-in's own bookkeeping and are not copied by Instantiate.
 using System;
 using System.Collections;
