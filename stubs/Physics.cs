@@ -67,7 +67,7 @@ namespace UnityEngine
                 rb.force = Vector2.zero;
                 if (rb.bodyType != RigidbodyType2D.Static) rb.transform.position += (Vector3)(rb.velocity * dt);
             }
-            var colliders = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList();
+            var colliders = Colliders().ToList();
             var now = new Dictionary<(int, int), (Collider2D a, Collider2D b, bool trigger, Vector2 normal)>();
             foreach (var rb in bodies)
                 foreach (var a in colliders.Where(c => c.gameObject == rb.gameObject))

@@ -30,13 +30,15 @@ public static class Game
     public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
     /// <summary>The active object at that path, or null.</summary>
-    public static GameObject Active(string path) => Program.Snapshot().ContainsKey(path) ? Find(path) : null;
-
-    static GameObject Find(string path)
+    public static GameObject Active(string path)
     {
         string[] parts = path.Split('/', 2);
         foreach (var t in Object.FindObjectsOfType<Transform>())
-            if (t.name == parts[0] && t.parent == null) return parts.Length == 1 ? t.gameObject : t.Find(parts[1])?.gameObject;
+            if (t.name == parts[0] && t.parent == null)
+            {
+                var found = parts.Length == 1 ? t : t.Find(parts[1]);
+                if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+            }
         return null;
     }
 }
