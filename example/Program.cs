@@ -19,6 +19,7 @@ public static class Program
     public static void Main(string[] args)
     {
         Scenes.Start(new GameServer());
+        Engine.Frame(); // MainMenu's first frame, where Start runs
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         for (string line; (line = input.ReadLine()) != null;)
@@ -78,7 +79,10 @@ public static class Program
             default:
                 throw new ArgumentException("unknown command " + words[0]);
         }
+        var camera = Camera.main;
         Engine.Frame();
+        // A scene loaded at the end of that frame (every scene has its own camera): its first frame runs Start.
+        if (Camera.main != camera) Engine.Frame();
     }
 
     // What a UI button does: the public method on the active component of that type. A GameObject
@@ -118,6 +122,7 @@ public static class Program
             if (t.GetComponent<TMP_Text>() is TMP_Text tmp) what += $" \"{tmp.text}\"";
             if (t.GetComponent<Slider>() is Slider slider) what += $" value {slider.value:F2}";
             if (t.gameObject.tag == "Player" || t.gameObject.tag == "Figure" || t.gameObject.tag == "Star") what += " at " + t.position;
+            if (t.GetComponent<Camera>() is Camera camera) what += $" at {t.position} size {camera.orthographicSize:F2}";
             if (t.GetComponent<Image>() is Image image) what += $" clear pixels {image.sprite.texture.GetPixels().Count(c => c.a == 0)}";
             shown.TryAdd(path, what);
         }

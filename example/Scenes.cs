@@ -52,6 +52,7 @@ public static class Scenes
         Engine.Scene("MainMenu", MainMenu);
         Engine.Scene("Levels", Levels);
         Engine.Scene("TestDrow", TestDrow);
+        Engine.Scene("Settings", () => Common(16));
         for (int i = 1; i <= Prefs.LevesNumber; i++) Engine.Scene("lv" + i, Level);
         SceneManager.LoadScene("MainMenu");
         Engine.Frame();

@@ -56,7 +56,7 @@ public class FlowTests
         int from = Begin();
         int[] stored = { 4, 3, 2, 1 };
         for (int i = 0; i < stored.Length; i++) PlayerPrefs.SetInt("lv" + (i + 1), stored[i]);
-        Run("load Levels", "wait 0.02");
+        Run("load Levels");
         string Icon(int k) => $"LevelList/Mask/Content/{(k - 1) / 12 + 1}/level/lv{k}";
         for (int k = 1; k <= 35; k++) Assert.NotNull(Game.Active(Icon(k)));
         Assert.Null(Game.Active("LevelList/Mask/Content/3/level/lv36"));
@@ -89,7 +89,7 @@ public class FlowTests
         Assert.Equal("LevelsScence", Sent("ClickBuy", from)?["ModuleName"]);
 
         for (int k = 1; k <= 7; k++) PlayerPrefs.SetInt("lv" + k, 4);
-        Run("load Levels", "wait 0.02");
+        Run("load Levels");
         Assert.Equal(2, Prefs.CurUnLockBigLevel);
         Assert.Null(Game.Active("LevelList/Mask/Content/2/suo"));
         Assert.Equal("21/60", Shown("LevelList/Mask/Content/3/suo/stars/number"));
@@ -108,6 +108,8 @@ public class FlowTests
         Assert.Equal(("lv5", 2), (Scene, Prefs.CurPower));
         Run("call LevelLoader LoadLevel Levels");
         Assert.Equal(("Levels", 2), (Scene, Prefs.CurPower));
+        Run("call LevelLoader LoadLevel Settings");
+        Assert.Equal(("Settings", 2), (Scene, Prefs.CurPower));
         Run("call LevelLoader LoadLevel MainMenu");
         Assert.Equal(("MainMenu", 2), (Scene, Prefs.CurPower));
 
