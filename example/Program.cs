@@ -121,8 +121,8 @@ public static class Program
             if (t.GetComponent<Text>() is Text text) what += $" \"{text.text}\"";
             if (t.GetComponent<TMP_Text>() is TMP_Text tmp) what += $" \"{tmp.text}\"";
             if (t.GetComponent<Slider>() is Slider slider) what += $" value {slider.value:F2}";
-            if (t.gameObject.tag == "Player" || t.gameObject.tag == "Figure" || t.gameObject.tag == "Star") what += " at " + t.position;
-            if (t.GetComponent<Camera>() is Camera camera) what += $" at {t.position} size {camera.orthographicSize:F2}";
+            if (t.gameObject.tag == "Player" || t.gameObject.tag == "Figure" || t.gameObject.tag == "Star" || t.gameObject.tag == "MainCamera") what += " at " + t.position;
+            if (t.GetComponent<Camera>() is Camera camera) what += $" size {camera.orthographicSize:F2}";
             if (t.GetComponent<Image>() is Image image) what += $" clear pixels {image.sprite.texture.GetPixels().Count(c => c.a == 0)}";
             shown.TryAdd(path, what);
         }
