@@ -165,10 +165,14 @@ public class CountDownManager
             }
 
             // Clearing m_callBack after the call stops the final callback from firing twice even
-            // if another tick arrives before the unregister takes effect.
-            if (m_allTime <= 0 && m_callBack != null)
+            // if another tick arrives before the unregister takes effect; without a callback the
+            // timer still stops at zero.
+            if (m_allTime <= 0)
             {
-                m_callBack();
+                if (m_callBack != null)
+                {
+                    m_callBack();
+                }
                 m_callBack = null;
                 UnRegisterTriggerTime();
             }
@@ -196,10 +200,9 @@ public class CountDownManager
         {
             m_text.text = string.Format(m_StrFormat, sb.ToString());
         }
-        else
+        else if (m_textList == null)
         {
-            // With a single text gone or never given, the timer unregisters itself; constructors
-            // that take only a text list therefore stop after the first display.
+            // With neither a single text nor a text list, the timer unregisters itself.
             UnRegisterTriggerTime();
         }
 

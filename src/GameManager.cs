@@ -198,8 +198,11 @@ public class GameManager : MonoBehaviour
         }
         yield return new WaitForSeconds(1f);
         Invoke("AdMobel",0.2f);
-        FixedManager.instance.SetPowerShow(true);
-        FixedManager.instance.PowerAddShow();
+        if (FixedManager.instance != null)
+        {
+            FixedManager.instance.SetPowerShow(true);
+            FixedManager.instance.PowerAddShow();
+        }
         wonPanel.SetActive(true);
         gamePanel.SetActive(false);
         
@@ -343,8 +346,11 @@ public class GameManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
         loseAdsPanel.SetActive(true);
         Invoke("AdMobel2",0.2f);
-        FixedManager.instance.SetPowerShow(true);
-        FixedManager.instance.PowerAddShow();
+        if (FixedManager.instance != null)
+        {
+            FixedManager.instance.SetPowerShow(true);
+            FixedManager.instance.PowerAddShow();
+        }
         yield return new WaitForSeconds(1f);
         loseAdsPanel.transform.Find("ReplayButton").gameObject.SetActive(true);
         // Shows the marker on the levels button if any level has a stored value from 1 to 3.

@@ -54,6 +54,7 @@ public class UrlController : MonoBehaviour
 			if (action != null)
 				action.Invoke(www.text);
 		}
+		www.Dispose();
 	}
 
 	private void Start()

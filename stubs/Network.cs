@@ -35,6 +35,8 @@ namespace UnityEngine
         public string text => answer.Result.text;
         public string error => answer.Result.error;
         internal void Wait() => answer.Wait();
+        // The answer is a plain task here, so there is nothing to release.
+        public void Dispose() { }
     }
 }
 

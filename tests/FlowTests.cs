@@ -171,6 +171,11 @@ public class FlowTests
 
         Run("call GameManager ClickNext");
         Assert.Equal(("lv2", 3), (Scene, Prefs.CurPower));
+
+        // A level played with no power manager, as when it starts without the menu, is won all the same.
+        FixedManager.instance = null;
+        Run("call LevelLoader LoadLevel lv1", "key left", "wait 1", "key right", "wait 2.5");
+        Assert.NotNull(Game.Active("Canvas/wonPanel"));
     }
 
     [Fact]
@@ -188,6 +193,13 @@ public class FlowTests
         Assert.Null(Game.Active("Canvas/loseAdsPanel/ReplayButton"));
         Assert.Null(Sent("Lose", from));
         Run("wait 1");
+        Assert.NotNull(Game.Active("Canvas/loseAdsPanel/ReplayButton"));
+        Assert.StartsWith("level:lv1,", Sent("Lose", from)?["Param"]);
+
+        // A level played with no power manager, as when it starts without the menu, is lost all the same.
+        FixedManager.instance = null;
+        from = Game.server.events.Count;
+        Run("call LevelLoader LoadLevel lv1", "key left", "wait 1", "key left", "wait 3.7");
         Assert.NotNull(Game.Active("Canvas/loseAdsPanel/ReplayButton"));
         Assert.StartsWith("level:lv1,", Sent("Lose", from)?["Param"]);
     }

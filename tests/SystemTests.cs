@@ -180,6 +180,10 @@ public class SystemTests
         var count = new CountDownManager(5, text, TimeFormat.None_M_S, () => done++);
         count.RegisterTriggerTime(3, () => atThree++);
         count.RegisterTriggerTime(1f);
+        // A timer given only a text list counts on past its first display.
+        var list = new List<Text> { new GameObject("l").AddComponent<Text>() };
+        int listDone = 0;
+        new CountDownManager(3, list, TimeFormat.None_M_S, () => listDone++, "{0}").RegisterTriggerTime(1f);
         Assert.Equal("00:05", text.text);
         Game.Run("wait 1");
         Assert.Equal(("00:04", 0), (text.text, atThree));
@@ -188,6 +192,7 @@ public class SystemTests
         Game.Run("wait 4");
         Assert.Equal("00:00", text.text);
         Assert.Equal((1, 1), (atThree, done));
+        Assert.Equal(("00:00", 1), (list[0].text, listDone));
     }
 
     [Fact]
