@@ -174,7 +174,7 @@ public class FlowTests
 
         // A level played with no power manager, as when it starts without the menu, is won all the same.
         FixedManager.instance = null;
-        Run("call LevelLoader LoadLevel lv1", "key left", "wait 1", "key right", "wait 2.5");
+        Game.Win("lv1");
         Assert.NotNull(Game.Active("Canvas/wonPanel"));
     }
 

@@ -27,6 +27,13 @@ public static class Game
     /// <summary>One command of the example host, such as "call DataDisplay ClickPlay" or "wait 1".</summary>
     public static void Run(string command) => Program.Run(command.Split(' '));
 
+    /// <summary>Loads the level through LevelLoader and plays it to the win.</summary>
+    public static void Win(string level)
+    {
+        Run("call LevelLoader LoadLevel " + level);
+        foreach (var c in new[] { "key left", "wait 1", "key right", "wait 2.5" }) Run(c);
+    }
+
     public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
     /// <summary>The active object at that path, or null.</summary>

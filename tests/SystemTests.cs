@@ -33,12 +33,6 @@ public class SystemTests
         return answers;
     }
 
-    static void Win(string level)
-    {
-        Game.Run("call LevelLoader LoadLevel " + level);
-        foreach (var c in new[] { "key left", "wait 1", "key right", "wait 2.5" }) Game.Run(c);
-    }
-
     [Fact]
     public void GuideSuspendFreezesTheFallUntilATap()
     {
@@ -165,9 +159,9 @@ public class SystemTests
         Assert.Equal("af_purchase", name);
         Assert.Equal("0.99", values["af_revenue"]);
 
-        Win("lv4");
+        Game.Win("lv4");
         Assert.Equal("4", AppsFlyer.events.Single(e => e.name == "LEVEL_4").values["af_LevelComplete"]);
-        Win("this");
+        Game.Win("this");
         Assert.Single(AppsFlyer.events, e => e.name == "LEVEL_4");
     }
 
