@@ -6,12 +6,12 @@ public class PlayDie : MonoBehaviour
 
 	private void Start()
 	{
-		Rigidbody2D[] componentsInChildren = base.transform.GetComponentsInChildren<Rigidbody2D>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Rigidbody2D[] bodies = transform.GetComponentsInChildren<Rigidbody2D>();
+		for (int i = 0; i < bodies.Length; i++)
 		{
-			Vector3 vector = componentsInChildren[i].transform.position - base.transform.position;
-			componentsInChildren[i].GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Dynamic;
-			componentsInChildren[i].gameObject.GetComponent<Rigidbody2D>().AddForce(vector.normalized * pwoer);
+			Vector3 direction = bodies[i].transform.position - transform.position;
+			bodies[i].bodyType = RigidbodyType2D.Dynamic;
+			bodies[i].AddForce(direction.normalized * pwoer);
 		}
 	}
 }

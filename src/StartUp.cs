@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class StartUp : MonoBehaviour
@@ -8,7 +9,7 @@ public class StartUp : MonoBehaviour
 	{
 		AppsFlyer.setAppsFlyerKey("YOUR_APPSFLYER_DEV_KEY");
 		AppsFlyer.setAppID("YOUR_APP_ID");
-		AppsFlyer.init("YOUR_APPSFLYER_DEV_KEY", base.gameObject.name);
+		AppsFlyer.init("YOUR_APPSFLYER_DEV_KEY", gameObject.name);
 	}
 
 	public string getAppsFlyerId()
@@ -18,10 +19,10 @@ public class StartUp : MonoBehaviour
 
 	public void purchase()
 	{
-		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("af_currency", "USD");
-		dictionary.Add("af_revenue", "0.99");
-		dictionary.Add("af_quantity", "1");
-		AppsFlyer.trackRichEvent("af_purchase", dictionary);
+		Dictionary<string, string> eventValue = new Dictionary<string, string>();
+		eventValue.Add("af_currency", "USD");
+		eventValue.Add("af_revenue", "0.99");
+		eventValue.Add("af_quantity", "1");
+		AppsFlyer.trackRichEvent("af_purchase", eventValue);
 	}
 }
