@@ -405,7 +405,7 @@ public class Cat : MonoBehaviour
     /// <summary>
     /// Shows the magnet effect and releases the cat the same way a first tap does.
     /// </summary>
-    public void MagentStar()
+    public void MagnetStar()
     {
         magnetEffect.SetActive(true);
 

@@ -34,9 +34,9 @@ public class GameManager : MonoBehaviour
     [HideInInspector]
     public int figures;
     int totalScore;
-    Figure[] level;
+    Figure[] levelFigures;
     GameData gameData;
-    Cat gamePlay;
+    Cat cat;
     public enum GuideEnum
     {
         GuideNull,
@@ -51,31 +51,31 @@ public class GameManager : MonoBehaviour
     void Awake()
     {
         gameData = GetComponent<GameData>();
-        level = FindObjectsOfType<Figure>();
-        gamePlay = FindObjectOfType<Cat>();
-        figures = level.Length;
+        levelFigures = FindObjectsOfType<Figure>();
+        cat = FindObjectOfType<Cat>();
+        figures = levelFigures.Length;
         // Each figure is worth up to 15 points; maxScore is float so score / maxScore divides as
         // float, e.g. 8 figures give 120.
         maxScore = figures*15;
         thisLevel = SceneManager.GetActiveScene().name;
         // Scene names must be "lv" plus a number; anything else makes int.Parse throw here and in
         // WinSteps and ClickNext.
-        int count = int.Parse(Regex.Replace(thisLevel, "lv", ""));
+        int levelNumber = int.Parse(Regex.Replace(thisLevel, "lv", ""));
         // On the last level the next level is fixed to "lv10" instead of running past the level
         // count.
-        if (count == Prefs.LevesNumber)
+        if (levelNumber == Prefs.LevesNumber)
         {
             nextLevel = "lv" + 10;
         }
         else
         {
-            nextLevel = "lv" + (count + 1);
+            nextLevel = "lv" + (levelNumber + 1);
         }
         buttonMagnet.SetActive(true);
         levelText.text = ConvertFromData(thisLevel);
         if(FixedManager.instance!=null) {
             FixedManager.instance.SetPowerShow(false);
-            FixedManager.instance.StartCoroutine("PowerEffect", gamePlay.transform.position);
+            FixedManager.instance.StartCoroutine("PowerEffect", cat.transform.position);
         }
     }
     void Update()
@@ -97,11 +97,11 @@ public class GameManager : MonoBehaviour
         {
             StartCoroutine(WinSteps());
         }
-        if(gamePlay!=null)
+        if(cat!=null)
         {
             // Freezes time when the cat starts falling so the player reads the double-tap hint;
             // the next tap resumes.
-            if (guideType == GuideEnum.GuideSuspend && gamePlay.catState == CatState.JumpDown)
+            if (guideType == GuideEnum.GuideSuspend && cat.catState == CatState.JumpDown)
             {
                 guideText.text = "TAP TWICE AND JUMP HIGHER&FARTHER";
                 Time.timeScale = 0;
@@ -156,10 +156,10 @@ public class GameManager : MonoBehaviour
 
     void FixedUpdate()
     {
-        if(gamePlay!=null)
+        if(cat!=null)
         {
             // Keeps the guide text 100 pixels above the cat on screen.
-            Vector3 pos = Camera.main.WorldToScreenPoint(gamePlay.transform.position);
+            Vector3 pos = Camera.main.WorldToScreenPoint(cat.transform.position);
 
             guideText.transform.position = pos + Vector3.up * 100;
         }
@@ -223,20 +223,20 @@ public class GameManager : MonoBehaviour
 
         if (thisLevel == "lv12" && Prefs.OneLevle12 == 0)
         {
-            int sumStart = 0;
-            // Stored values are stars plus one, since 0 means locked, so start - 1 is the stars
+            int sumStars = 0;
+            // Stored values are stars plus one, since 0 means locked, so star - 1 is the stars
             // earned; the sum stops at the first locked level.
             for (int i = 1; i <= Prefs.LevesNumber; i++)
             {
-                int start = PlayerPrefs.GetInt("lv"+ i, 0);
-                if (start == 0) {
+                int star = PlayerPrefs.GetInt("lv"+ i, 0);
+                if (star == 0) {
                     break;
                 }
-                sumStart += (start - 1);
+                sumStars += (star - 1);
             }
             if (UrlController.instance != null)
             {
-                UrlController.instance.UploadGameMove("Game", "OneLevle12", new Dictionary<string, object>() { { "stars", sumStart }}, null);
+                UrlController.instance.UploadGameMove("Game", "OneLevle12", new Dictionary<string, object>() { { "stars", sumStars }}, null);
                 // The flag is set only after a send was possible, so a missing UrlController
                 // retries on a later win.
                 Prefs.OneLevle12 = 1;
@@ -244,19 +244,19 @@ public class GameManager : MonoBehaviour
         }
         if (thisLevel == "lv24" && Prefs.OneLevle24 == 0)
         {
-            int sumStart = 0;
+            int sumStars = 0;
             for (int i = 1; i <= Prefs.LevesNumber; i++)
             {
-                int start = PlayerPrefs.GetInt("lv" + i, 0);
-                if (start == 0)
+                int star = PlayerPrefs.GetInt("lv" + i, 0);
+                if (star == 0)
                 {
                     break;
                 }
-                sumStart += (start - 1);
+                sumStars += (star - 1);
             }
             if (UrlController.instance != null)
             {
-                UrlController.instance.UploadGameMove("Game", "OneLevle24", new Dictionary<string, object>() { { "stars", sumStart } }, null);
+                UrlController.instance.UploadGameMove("Game", "OneLevle24", new Dictionary<string, object>() { { "stars", sumStars } }, null);
                 Prefs.OneLevle24 = 1;
             }
         }
@@ -269,8 +269,7 @@ public class GameManager : MonoBehaviour
 
     public void ClickNext()
     {
-        string str = nextLevel;
-        int nextLevelNum = int.Parse(Regex.Replace(str, "lv", ""));
+        int nextLevelNum = int.Parse(Regex.Replace(nextLevel, "lv", ""));
         // The first level past the unlocked block of 12 goes to the level list instead of loading,
         // and costs no power.
         if (nextLevelNum == Prefs.CurUnLockBigLevel * 12+1)
@@ -281,15 +280,15 @@ public class GameManager : MonoBehaviour
         {
             // Loading a level costs one power; when SubtractPower refuses, nothing loads and
             // nothing is reported.
-            if (FixedManager.instance != null && !FixedManager.instance.SubtractPower(1, str))
+            if (FixedManager.instance != null && !FixedManager.instance.SubtractPower(1, nextLevel))
             {
                 return;
             }
-            SceneManager.LoadScene(str);
+            SceneManager.LoadScene(nextLevel);
         }
         if (UrlController.instance != null)
         {
-            UrlController.instance.UploadGameMove("LoadScene", str, new Dictionary<string, object>() { { "name", "next" } }, null);
+            UrlController.instance.UploadGameMove("LoadScene", nextLevel, new Dictionary<string, object>() { { "name", "next" } }, null);
         }
     }
 
@@ -341,7 +340,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     IEnumerator TryToLoseShow()
     {
-        gamePlay.PlayDie();
+        cat.PlayDie();
         isOver = true;
         yield return new WaitForSeconds(1f);
         loseAdsPanel.SetActive(true);
@@ -382,8 +381,7 @@ public class GameManager : MonoBehaviour
     {
         if (ServicesManager.instance != null)
         {
-            Action action = new Action(FuHuo);
-            ServicesManager.instance.ShowRewardedVideoAdAdmob(action);
+            ServicesManager.instance.ShowRewardedVideoAdAdmob(FuHuo);
             if (UrlController.instance != null)
             {
                 UrlController.instance.UploadGameMove("RewardedVideo", "Revive", new Dictionary<string, object>() { { "level", thisLevel } }, null);
@@ -398,7 +396,7 @@ public class GameManager : MonoBehaviour
     {
         loseAdsPanel.SetActive(false);
         StopAllCoroutines();
-        gamePlay.gameObject.SetActive(true);
+        cat.gameObject.SetActive(true);
         FindObjectOfType<Cat>().Respawn();
         isOver = false;
         if(FixedManager.instance!=null)
@@ -411,8 +409,7 @@ public class GameManager : MonoBehaviour
     {
         if (ServicesManager.instance != null)
         {
-            Action action = new Action(MagnetTakeEffect);
-            ServicesManager.instance.ShowRewardedVideoAdAdmob(action);
+            ServicesManager.instance.ShowRewardedVideoAdAdmob(MagnetTakeEffect);
             if (UrlController.instance != null)
             {
                 UrlController.instance.UploadGameMove("RewardedVideo", "ButtonMagnet",new Dictionary<string, object>() { { "level", thisLevel } }, null);
@@ -422,7 +419,7 @@ public class GameManager : MonoBehaviour
 
     public void MagnetTakeEffect()
     {
-        gamePlay.MagentStar();
+        cat.MagnetStar();
         Star[] stars = FindObjectsOfType<Star>();
         foreach (var item in stars)
         {
@@ -455,7 +452,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Adds one collected star and refreshes the in-game star display.
     /// </summary>
-    public void StartAdd()
+    public void StarAdd()
     {
         stars += 1;
         starGame.ShowStars(stars);

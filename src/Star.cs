@@ -26,7 +26,7 @@ public class Star : MonoBehaviour
     {
         if (collision.gameObject.tag == "Player")
         {
-            FindObjectOfType<GameManager>().StartAdd();
+            FindObjectOfType<GameManager>().StarAdd();
             FindObjectOfType<SoundPlayer>().PlaySound("star");
             Destroy(gameObject);
         }
