@@ -73,12 +73,11 @@ public class Cat : MonoBehaviour
     private void Movement()
     {
         // Clears the pass-through trigger once no Figure is within 0.7 units.
-        DisableTrigger2();
+        DisableTrigger();
         
         // Both jumps are spent, so the colour returns to white.
         if (jumpCount == 0)
         {
-            tail.material.color = Color.white;
             tail.material.color = Color.white;
             SetPlayColor(Color.white);
         }
@@ -181,10 +180,10 @@ public class Cat : MonoBehaviour
 
     private void SetPlayColor(Color color)
     {
-        ParticleSystem[] colorList = transform.GetComponentsInChildren<ParticleSystem>();
-        foreach (var colorold in colorList)
+        ParticleSystem[] particleSystems = transform.GetComponentsInChildren<ParticleSystem>();
+        foreach (var particles in particleSystems)
         {
-            colorold.startColor = color;
+            particles.startColor = color;
         }
 
         mySprite.transform.Find("light").GetComponent<SpriteRenderer>().color = color;
@@ -202,7 +201,6 @@ public class Cat : MonoBehaviour
         {
             animator.SetTrigger("ballwait");
             SetPlayColor(collision.gameObject.GetComponent<Figure>().FigureColor);
-            tail.material.color = collision.gameObject.GetComponent<Figure>().FigureColor;
             tail.material.color = collision.gameObject.GetComponent<Figure>().FigureColor;
             grounded = true;
             myRB.gravityScale = 0;
@@ -246,7 +244,6 @@ public class Cat : MonoBehaviour
         {
             animator.SetTrigger("ballwait");
             SetPlayColor(collision.gameObject.GetComponent<Figure>().FigureColor);
-            tail.material.color = collision.gameObject.GetComponent<Figure>().FigureColor;
             tail.material.color = collision.gameObject.GetComponent<Figure>().FigureColor;
             grounded = true;
             myRB.gravityScale = 0;
@@ -293,7 +290,7 @@ public class Cat : MonoBehaviour
     /// <summary>
     /// 근처에 Figure 태그의 물체가 없으면 트리거를 비활성화하는 함수
     /// </summary>
-    private void DisableTrigger2()
+    private void DisableTrigger()
     {
         float radius = 0.7f;
         // A zero direction makes this an overlap test at the cat's position.
@@ -428,7 +425,6 @@ public class Cat : MonoBehaviour
         jumpCount = 2;
         myRB.gravityScale = 0;
         catState = CatState.JumpDown;
-        tail.material.color = Color.white;
         tail.material.color = Color.white;
         SetPlayColor(Color.white);
     }
