@@ -31,7 +31,7 @@ public class CameraResize : MonoBehaviour
     private void Awake()
     {
         // Ordre da grande do fundo
-        float scaleX = Camera.main.orthographicSize / 16;
+        float scaleX = Camera.main.orthographicSize / basicsOriginalSize;
         // The background fits a camera size of 16, so size 24 gives scale 1.5.
         bg.localScale = new Vector3(scaleX, scaleX, scaleX);
     }
@@ -50,7 +50,7 @@ public class CameraResize : MonoBehaviour
         var eff = Instantiate(effect);
         eff.transform.position = transform.position;
         // Scales the effect with the zoom: 4 at size 16, 6 at size 24.
-        eff.transform.localScale = Vector3.one * Camera.main.orthographicSize / 16 * 4;
+        eff.transform.localScale = Vector3.one * Camera.main.orthographicSize / basicsOriginalSize * 4;
         eff.GetComponent<AudioSource>().enabled = false;
         Destroy(eff, 3);
     }
@@ -69,7 +69,7 @@ public class CameraResize : MonoBehaviour
         if (resize)
         {
             // Calcular o alvo mais perto
-            float nearfigureddistance = 1000f;
+            float nearestDistance = 1000f;
             // A figure 1000 or more units away is never picked. If none qualifies, originalSize
             // keeps its last value.
             GameObject nearestObject = null;
@@ -84,10 +84,10 @@ public class CameraResize : MonoBehaviour
                 }
                 
                 float distance = Vector3.Distance(playerPosition, figureObjects[i].transform.position);
-                if (distance < nearfigureddistance)
+                if (distance < nearestDistance)
                 {
                     nearestObject = figureObjects[i];
-                    nearfigureddistance = distance;
+                    nearestDistance = distance;
                 }
             }
             
@@ -96,11 +96,11 @@ public class CameraResize : MonoBehaviour
             {
                 // The larger of dx/12 and dy/20 is used, but never less than 1. For example, dx 18
                 // and dy 10 give 1.5 against 0.5, so the size is 16 * 1.5 = 24.
-                float tempwidth = Mathf.Abs(nearestObject.transform.position.x - playerPosition.x) / basicsWidth;
-                float tempheight = Mathf.Abs(nearestObject.transform.position.y - playerPosition.y) / basicsHeight;
-                float temp = tempheight > tempwidth ? tempheight : tempwidth;
-                temp = temp > 1 ? temp : 1;
-                originalSize = basicsOriginalSize * temp;
+                float widthRatio = Mathf.Abs(nearestObject.transform.position.x - playerPosition.x) / basicsWidth;
+                float heightRatio = Mathf.Abs(nearestObject.transform.position.y - playerPosition.y) / basicsHeight;
+                float ratio = heightRatio > widthRatio ? heightRatio : widthRatio;
+                ratio = ratio > 1 ? ratio : 1;
+                originalSize = basicsOriginalSize * ratio;
             }
 
             // Devagar
@@ -109,29 +109,28 @@ public class CameraResize : MonoBehaviour
                 // After game over, the camera eases back by 1/20 of the remaining gap each physics
                 // step.
                 originalSize = startOriginalSize;
-                float temporiginalSize1 = originalSize - Camera.main.orthographicSize;
-                Camera.main.orthographicSize += temporiginalSize1 / 20;
+                float sizeGap = originalSize - Camera.main.orthographicSize;
+                Camera.main.orthographicSize += sizeGap / 20;
             }
             else
             {
                 //当镜头的中心点向上偏移时候缩小调整
-                var targetCamera = Camera.main;
-                var checkPoint = targetCamera.WorldToScreenPoint(player.transform.position);
-                float tempoOriginalSize2 = originalSize - Camera.main.orthographicSize;
+                var checkPoint = Camera.main.WorldToScreenPoint(player.transform.position);
+                float sizeGap = originalSize - Camera.main.orthographicSize;
                 
                 // Within 0.05 it snaps to the target, because the fractional steps would otherwise
                 // never reach it.
-                if (Mathf.Abs(tempoOriginalSize2) > 0.05f)
+                if (Mathf.Abs(sizeGap) > 0.05f)
                 {
                     // When the player is in the left or bottom fifth of the screen, the camera
                     // catches up twice as fast.
                     if (checkPoint.x < Screen.width / 5 || checkPoint.y < Screen.height / 5)
                     {
-                        Camera.main.orthographicSize += tempoOriginalSize2 / 10;
+                        Camera.main.orthographicSize += sizeGap / 10;
                     }
                     else
                     {
-                        Camera.main.orthographicSize += tempoOriginalSize2 / 20;
+                        Camera.main.orthographicSize += sizeGap / 20;
                     }
 
                     
@@ -143,7 +142,7 @@ public class CameraResize : MonoBehaviour
             }
 
             // Ordre da grande do fundo
-            float scaleX = Camera.main.orthographicSize / 16;
+            float scaleX = Camera.main.orthographicSize / basicsOriginalSize;
             bg.localScale = new Vector3(scaleX, scaleX, scaleX);
         }
     }
