@@ -126,8 +126,7 @@ public class UrlController : MonoBehaviour
 		{
 			foreach (var item in dic)
 			{
-				Firebase.Analytics.Parameter od =new Firebase.Analytics.Parameter(item.Key, item.Value.ToString());
-				parms.Add(od);
+				parms.Add(new Firebase.Analytics.Parameter(item.Key, item.Value.ToString()));
 			}
 		}
 
@@ -177,15 +176,15 @@ public class UrlController : MonoBehaviour
 		UploadGameMove(ModuleName, EventName, dic);
 	}
 
-	public static List<string> getStrListWithChar(string str, string tagert)
+	public static List<string> getStrListWithChar(string str, string separator)
 	{
 		List<string> list = new List<string>();
 		if (str != null && str != "")
 		{
-			for (int num = str.IndexOf(tagert); num != -1; num = str.IndexOf(tagert))
+			for (int index = str.IndexOf(separator); index != -1; index = str.IndexOf(separator))
 			{
-				list.Add(str.Substring(0, num));
-				str = str.Substring(num + 1, str.Length - num - 1);
+				list.Add(str.Substring(0, index));
+				str = str.Substring(index + 1, str.Length - index - 1);
 			}
 			list.Add(str);
 		}
