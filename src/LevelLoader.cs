@@ -13,7 +13,7 @@ public class LevelLoader : MonoBehaviour
 	/// </summary>
 	public void LoadLevel(string name)
     {
-		string n = name;
+		string requestedName = name;
 		if (name == "last")
 		{
 			name = PlayerPrefs.GetString("last", "lv1");
@@ -42,7 +42,7 @@ public class LevelLoader : MonoBehaviour
 		}
 		if (UrlController.instance != null)
 		{
-			UrlController.instance.UploadGameMove("LoadScene", name, new Dictionary<string, object>() { { "name", n } }, null);
+			UrlController.instance.UploadGameMove("LoadScene", name, new Dictionary<string, object>() { { "name", requestedName } }, null);
 		}
 		
 		SceneManager.LoadScene(name);

@@ -5,11 +5,11 @@ using UnityEngine;
 /// </summary>
 public class LevelResources : MonoBehaviour
 {
-    public static LevelResources intance;
+    public static LevelResources instance;
     public Material[] outlineMaterials;
     void Awake()
     {
-        intance = this;
+        instance = this;
     }
 
 }

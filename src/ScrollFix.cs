@@ -18,7 +18,7 @@ public class ScrollFix : MonoBehaviour
 
         GameObject go = transform.Find("Mask/LevelIco").gameObject;
         int i;
-        int lastsStars = 0;
+        int sumStars = 0;
 
         // Only the unbroken run of played levels counts, and the first 0 stops it. Each level adds
         // its stored value minus one, so stored 3 and 4 give 2 + 3 = 5.
@@ -29,12 +29,12 @@ public class ScrollFix : MonoBehaviour
             {
                 break;
             }
-            lastsStars += star - 1;
+            sumStars += star - 1;
         }
-        starsText.text = lastsStars.ToString();
+        starsText.text = sumStars.ToString();
         // At most one chapter unlocks per load. CurUnLockBigLevel must stay a valid index into
         // UnLockBigLevelStars.
-        if (lastsStars >= Prefs.UnLockBigLevelStars[Prefs.CurUnLockBigLevel])
+        if (sumStars >= Prefs.UnLockBigLevelStars[Prefs.CurUnLockBigLevel])
         {
             Prefs.CurUnLockBigLevel++;
         }
@@ -42,7 +42,7 @@ public class ScrollFix : MonoBehaviour
         bool hasRedTips = false;
         for (i = 1; i <= 3; i++)
         {
-            Transform content = transform.Find("Mask/Content/" + i + "/level");
+            Transform levelParent = transform.Find("Mask/Content/" + i + "/level");
             // The chapter just after the unlocked ones shows "suo" with star progress; any chapter
             // further on shows "suo1".
             if (i > Prefs.CurUnLockBigLevel)
@@ -51,7 +51,7 @@ public class ScrollFix : MonoBehaviour
                 {
                     Transform b = transform.Find("Mask/Content/" + i + "/suo");
                     b.gameObject.SetActive(true);
-                    b.Find("stars/number").GetComponent<Text>().text = string.Format("{0}/{1}", lastsStars, Prefs.UnLockBigLevelStars[Prefs.CurUnLockBigLevel]);
+                    b.Find("stars/number").GetComponent<Text>().text = string.Format("{0}/{1}", sumStars, Prefs.UnLockBigLevelStars[Prefs.CurUnLockBigLevel]);
                 }
                 else
                 {
@@ -69,7 +69,7 @@ public class ScrollFix : MonoBehaviour
                 }
                 GameObject g = Instantiate(go);
                 g.SetActive(true);
-                g.transform.SetParent(content);
+                g.transform.SetParent(levelParent);
                 g.transform.localPosition = Vector3.zero;
                 g.transform.localScale = Vector3.one;
                 g.name = "lv" + k;
@@ -101,7 +101,7 @@ public class ScrollFix : MonoBehaviour
         {
             FixedManager.instance.SetPowerShow(false);
         }
-        slider.onValueChanged.AddListener(delegate (float isOn)
+        slider.onValueChanged.AddListener(delegate (float value)
         {
             content.verticalNormalizedPosition = slider.normalizedValue;
         });

@@ -65,7 +65,7 @@ public class TestDrow : MonoBehaviour {
 
         CaculateVector();
 
-        Color[] aa = clickTexture2D.GetPixels();
+        Color[] pixels = clickTexture2D.GetPixels();
         ////获取当前在的纹理的RGB值
         ////点击区域的RGB值
         testColor = clickTexture2D.GetPixel((int)colorPos.x, (int)colorPos.y);
