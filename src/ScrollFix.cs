@@ -16,7 +16,7 @@ public class ScrollFix : MonoBehaviour
     void Awake()
     {
 
-        GameObject go = transform.Find("Mask/LevelIco").gameObject;
+        GameObject icoTemplate = transform.Find("Mask/LevelIco").gameObject;
         int i;
         int sumStars = 0;
 
@@ -49,9 +49,9 @@ public class ScrollFix : MonoBehaviour
             {
                 if (i == Prefs.CurUnLockBigLevel + 1)
                 {
-                    Transform b = transform.Find("Mask/Content/" + i + "/suo");
-                    b.gameObject.SetActive(true);
-                    b.Find("stars/number").GetComponent<Text>().text = string.Format("{0}/{1}", sumStars, Prefs.UnLockBigLevelStars[Prefs.CurUnLockBigLevel]);
+                    Transform lockedChapter = transform.Find("Mask/Content/" + i + "/suo");
+                    lockedChapter.gameObject.SetActive(true);
+                    lockedChapter.Find("stars/number").GetComponent<Text>().text = string.Format("{0}/{1}", sumStars, Prefs.UnLockBigLevelStars[Prefs.CurUnLockBigLevel]);
                 }
                 else
                 {
@@ -62,26 +62,26 @@ public class ScrollFix : MonoBehaviour
             for (j = 1; j <= 12; j++)
             {
                 // Each chapter holds 12 levels, so chapter 2, slot 1 is level 13.
-                int k = (i - 1) * 12 + j;
-                if (k > Prefs.LevesNumber)
+                int level = (i - 1) * 12 + j;
+                if (level > Prefs.LevesNumber)
                 {
                     break;
                 }
-                GameObject g = Instantiate(go);
-                g.SetActive(true);
-                g.transform.SetParent(levelParent);
-                g.transform.localPosition = Vector3.zero;
-                g.transform.localScale = Vector3.one;
-                g.name = "lv" + k;
-                g.GetComponent<LevelIco>().level = k;
+                GameObject ico = Instantiate(icoTemplate);
+                ico.SetActive(true);
+                ico.transform.SetParent(levelParent);
+                ico.transform.localPosition = Vector3.zero;
+                ico.transform.localScale = Vector3.one;
+                ico.name = "lv" + level;
+                ico.GetComponent<LevelIco>().level = level;
                 if (!hasRedTips)
                 {
-                    int levelStar = PlayerPrefs.GetInt("lv" + k, 0);
+                    int levelStar = PlayerPrefs.GetInt("lv" + level, 0);
                     // Stored 4 is the highest value, so this marks only the first played level
                     // that can still gain stars. Unplayed levels (0) are skipped.
                     if (levelStar == 1 || levelStar == 2 || levelStar == 3)
                     {
-                        g.GetComponent<LevelIco>().redTips.SetActive(true);
+                        ico.GetComponent<LevelIco>().redTips.SetActive(true);
                         hasRedTips = true;
                     }
                 }
