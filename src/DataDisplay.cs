@@ -22,9 +22,9 @@ public class DataDisplay : MonoBehaviour
 		currentLevel.text = ConvertFromData(PlayerPrefs.GetString("last", "lv1"));
 		for (int i = 1; i <= Prefs.LevesNumber; i++)
 		{
-			int key = PlayerPrefs.GetInt("lv" + i, 0);
+			int star = PlayerPrefs.GetInt("lv" + i, 0);
 			// Values 1 and 2 both count as open; the tip shows as soon as one such level is found.
-			if (key == 1 || key == 2)
+			if (star == 1 || star == 2)
 			{
 				redTips.SetActive(true);
 				break;
@@ -33,9 +33,8 @@ public class DataDisplay : MonoBehaviour
 
 		if(Prefs.TimeLevle24 != 0)
         {
-			System.DateTime dateTime = System.DateTime.Now;
 			System.TimeSpan beforeTime = new System.TimeSpan(Prefs.TimeLevle24);
-			System.TimeSpan currentTime = new System.TimeSpan(dateTime.Ticks);
+			System.TimeSpan currentTime = new System.TimeSpan(System.DateTime.Now.Ticks);
 			// Duration makes the gap positive either way, so a stored time more than a day in the
 			// past or future is reported the same.
 			System.TimeSpan times = beforeTime.Subtract(currentTime).Duration();
